@@ -18,8 +18,16 @@ namespace Melverix
     }
     public class Api
     {
-        private static readonly string baseEndPointWebsite = "https://www.portal-site.example/armorguard-api/public/api/";
-        private static readonly string baseEndPointPrimaryServer = "http://ps.storage-host.example/apiv1/public/api/";
+        private static readonly string baseEndPointWebsite = Setting("baseEndPointWebsite", "https://www.portal-site.example/armorguard-api/public/api/");
+        private static readonly string baseEndPointPrimaryServer = Setting("baseEndPointPrimaryServer", "http://ps.storage-host.example/apiv1/public/api/");
+
+        /// <summary>
+        /// A base address from the environment, else from the exe's appSettings, else the default.
+        /// </summary>
+        private static string Setting(string name, string defaultValue)
+        {
+            return Environment.GetEnvironmentVariable(name) ?? System.Configuration.ConfigurationManager.AppSettings[name] ?? defaultValue;
+        }
 
         private static HttpClient client = new HttpClient();
         private static HttpResponseMessage response = new HttpResponseMessage();
@@ -251,8 +259,8 @@ namespace Melverix
 
         public async static Task<string> decodeFile(string a_record, string block_size, int queuefile_id, string sessionToken)
         {
-            string url_file = "http://ps.storage-host.example/apiv1/public/api/download?a_record=" + a_record + "&block_size=" + block_size;
-            string url_data = "http://ps.storage-host.example/apiv1/public/api/download_data?a_record=" + a_record + "&block_size=" + block_size;
+            string url_file = baseEndPointPrimaryServer + "download?a_record=" + a_record + "&block_size=" + block_size;
+            string url_data = baseEndPointPrimaryServer + "download_data?a_record=" + a_record + "&block_size=" + block_size;
 
             string savePath = Path.GetTempPath() + a_record + ".zip";
             Console.WriteLine("Decode Api called ... Temp path > "+ savePath);
@@ -461,7 +469,7 @@ namespace Melverix
             Console.WriteLine("block_size: " + block_size);
             Console.WriteLine("block_name: " + subblock_name);
             string subBlockName = subblock_name;
-            string url_file = "http://ps.storage-host.example/apiv1/public/api/downloadSubBlock?a_record=" + a_record + "&block_size=" + block_size + "&subblock_name=" + subBlockName;
+            string url_file = baseEndPointPrimaryServer + "downloadSubBlock?a_record=" + a_record + "&block_size=" + block_size + "&subblock_name=" + subBlockName;
 
             string savePath = Path.GetTempPath() + subBlockName;
 

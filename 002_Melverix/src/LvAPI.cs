@@ -593,7 +593,7 @@ namespace Melverix
         // The position in this array is the index passed to the engine, 0 through 10.
         // GetBlockLength uses 11 and 12 for the automatic and random modes, which are the two
         // positions just past the end of this table.
-        int[] Arr = { 1024, 2048, 4096, 8129, 16384, 32786, 65536, 131072, 262144, 524288, 1048576 };
+        int[] Arr = { 1024, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 524288, 1048576 };
         int index = Arr.findIndex(CurrentBlockLengthValue);
         // Convert.ToByte throws OverflowException for an index outside 0 to 255.
         return Convert.ToByte(index);

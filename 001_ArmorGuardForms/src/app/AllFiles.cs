@@ -219,9 +219,9 @@ namespace ArmorGuard.Forms.app
 
 				dt_folders = db.GetAllSubFolders(fileDetails.Id);
 
-				// The query returns one row whose first cell holds the whole subtree as one
-				// string, passed on unparsed. An empty result makes Rows[0] throw.
-				string all_folders = dt_folders.Rows[0][0].ToString();
+				// The query returns one row per folder of the subtree, joined here into the comma
+				// list that DeleteAllSubFilesnFolders takes.
+				string all_folders = string.Join(",", dt_folders.Rows.Cast<DataRow>().Select(row => row["folder_id"].ToString()));
 
 				Console.WriteLine("Folders to be deleted: " + all_folders);
 

@@ -105,7 +105,7 @@ namespace CybeRo
         /// created live folders from anywhere in the tree. Any other requestType lists the live
         /// direct children of CurrentFolder.
         /// </summary>
-        public DataTable GetFolders(int CurrentFolder, string requestType)
+        public DataTable GetFolders(int CurrentFolder = 0, string requestType = "")
         {
             try
             {

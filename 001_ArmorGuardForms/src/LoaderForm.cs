@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace ArmorGuard
+{
+    public class LoaderForm : Form
+    {
+    }
+}
