@@ -374,6 +374,7 @@ namespace Melverix
                 finally
                 {
                     keepTracking = false;
+                    fileToUpload.Dispose();
                 }
 
                 // Reading the response content as string
