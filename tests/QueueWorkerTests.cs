@@ -74,6 +74,7 @@ namespace Tests
 
                 WaitFor(Enqueue(db, fileId, folder, 1, "", Path.Combine(work, "downloads")));
                 Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(work, "downloads", "ledger.bin")));
+                Assert.Equal(new[] { 2, 2, 2 }, worker.getServerStatus());
 
                 WaitFor(Enqueue(db, fileId, target, 2, "", "ledger.bin"));
                 DataRow copy = db.GetFiles("", target, "").Rows[0];
@@ -88,6 +89,7 @@ namespace Tests
             }
             finally
             {
+                worker.disconnectLabview();
                 typeof(LvAPI).GetField("_isProcessing", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(worker, false);
                 Thread.Sleep(500);
             }

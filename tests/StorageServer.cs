@@ -26,13 +26,14 @@ namespace Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            process = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe")}\" {port} \"{DataFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe")}\" {port} \"{DataFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => process.Kill();
             for (int tries = 0; tries < 100 && !Listening(port); tries++)
             {
                 Thread.Sleep(100);
             }
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => process.Kill();
             string address = $"http://127.0.0.1:{port}/";
             Environment.SetEnvironmentVariable("baseEndPointWebsite", address);
             Environment.SetEnvironmentVariable("baseEndPointPrimaryServer", address);
