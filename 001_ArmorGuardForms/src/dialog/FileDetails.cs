@@ -17,8 +17,13 @@ namespace ArmorGuard.Forms.dialog
 
         private void FileDetails_Load(object sender, EventArgs e)
         {
+            labelDetails.Text = Details();
+        }
+
+        protected virtual string Details()
+        {
             DataRow file = new Database().GetFile(Global.FileSelected).Rows[0];
-            labelDetails.Text = string.Format("Name: {0}.{1}\r\nSize: {2}\r\nEncoding: {3} {4}\r\nEncryption: {5}\r\nSub-blocks: {6} of {7} bytes\r\nUploaded on: {8}\r\nA-record: {9}",
+            return string.Format("Name: {0}.{1}\r\nSize: {2}\r\nEncoding: {3} {4}\r\nEncryption: {5}\r\nSub-blocks: {6} of {7} bytes\r\nUploaded on: {8}\r\nA-record: {9}",
                 file["file_name"], file["file_type"], CommonFunctions.FileSizeFormat(Convert.ToInt64(file["file_size"])),
                 file["block_length"], file["block_length_value"], Global.getCipherType(Convert.ToInt32(file["encryption_type"])),
                 file["no_of_blocks"], file["block_size"], file["uploaded_on"], file["a_record"]);
@@ -102,8 +107,8 @@ namespace ArmorGuard.Forms.dialog
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.Label label3;
-        private System.Windows.Forms.Label labelDetails;
+        protected System.Windows.Forms.Label label3;
+        protected System.Windows.Forms.Label labelDetails;
         private System.Windows.Forms.Button btnClose;
     }
 }
