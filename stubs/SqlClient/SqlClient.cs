@@ -43,10 +43,7 @@ namespace System.Data.SqlClient
                 bool create = !File.Exists(path);
                 Inner = new SqliteConnection("Data Source=" + path);
                 Inner.Open();
-                using (var pragma = new SqliteCommand("PRAGMA busy_timeout=30000", Inner))
-                {
-                    pragma.ExecuteNonQuery();
-                }
+                Run("PRAGMA busy_timeout=30000");
                 if (create)
                 {
                     CreateSchema();
@@ -84,7 +81,7 @@ namespace System.Data.SqlClient
                     Match procedure = Regex.Match(batch, @"CREATE PROCEDURE (\w+).*?\bAS\s+BEGIN(.*)END", RegexOptions.Singleline);
                     if (procedure.Success)
                     {
-                        Run("INSERT INTO sql_procedure (name, body) VALUES (@name, @body)", procedure.Groups[1].Value, procedure.Groups[2].Value);
+                        Run("INSERT INTO sql_procedure (name, body) VALUES (@name, @body)", new SqliteParameter("@name", procedure.Groups[1].Value), new SqliteParameter("@body", procedure.Groups[2].Value));
                     }
                     else
                     {
@@ -95,12 +92,11 @@ namespace System.Data.SqlClient
             }
         }
 
-        private void Run(string sql, params string[] values)
+        private void Run(string sql, params SqliteParameter[] parameters)
         {
             using (var command = new SqliteCommand(sql, Inner))
             {
-                command.Parameters.AddWithValue("@name", values.FirstOrDefault());
-                command.Parameters.AddWithValue("@body", values.Skip(1).FirstOrDefault());
+                command.Parameters.AddRange(parameters);
                 command.ExecuteNonQuery();
             }
         }
