@@ -102,27 +102,48 @@ namespace Tests
         {
             Global.CurrentFolder = 0;
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var opened = new System.Collections.Generic.List<string>();
+            var opened = new System.Collections.Generic.List<Form>();
             AllFiles main = null;
-            Ui.Run(() =>
+            // A dialog's clicks are posted, so the message boxes of the first mistakes get
+            // answered. A dialog left undisposed is disposed later by the finalizer thread, which
+            // lays out its closed owner there; the full collections let that happen.
+            var messages = Ui.Run(() =>
             {
                 main = new AllFiles();
                 main.Show();
             }, dialog =>
             {
-                opened.Add(dialog.GetType().Name);
-                if (dialog is StartupSettings)
-                {
-                    Ui.Field<TextBox>(dialog, "txtDownloadPath").Text = folder;
-                    Ui.Click(dialog, "btnSave");
-                }
-                else
+                if (opened.Contains(dialog)) return;
+                opened.Add(dialog);
+                if (dialog is FormFolder)
                 {
                     Assert.False(dialog.ControlBox);
-                    Create(dialog, "Documents");
                 }
+                dialog.BeginInvoke((Action)(() =>
+                {
+                    if (dialog is StartupSettings)
+                    {
+                        Ui.Field<TextBox>(dialog, "txtDownloadPath").Text = "";
+                        Ui.Click(dialog, "btnSave");
+                        Ui.Field<TextBox>(dialog, "txtDownloadPath").Text = folder;
+                        Ui.Click(dialog, "btnSave");
+                    }
+                    else
+                    {
+                        Create(dialog, "bad.name");
+                        Create(dialog, "Documents");
+                    }
+                }));
             });
-            Assert.Equal(new[] { "StartupSettings", "FormFolder" }, opened);
+            Assert.Equal(new[] { "Download folder required.", "Invalid folder name." }, messages.Select(message => message.Split('\n')[0]));
+            Assert.Equal(new[] { "StartupSettings", "FormFolder" }, opened.Select(dialog => dialog.GetType().Name));
+            Assert.All(opened, dialog => Assert.True(dialog.IsDisposed));
+            opened.Clear();
+            for (int i = 0; i < 2; i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
             Assert.Equal(new[] { "Documents" }, Ui.Field<TreeView>(main, "treeView1").Nodes[0].Nodes.Cast<TreeNode>().Select(node => node.Text));
             Ui.Run(() => main.Dispose());
         }

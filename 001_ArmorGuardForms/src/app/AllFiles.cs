@@ -433,6 +433,7 @@ namespace ArmorGuard.Forms.app
 			Console.WriteLine(Global.FileSelected.ToString() + " ----------------------------");
 			Console.WriteLine(this.fileDetails.Id.ToString() + " " + this.fileDetails.name);
 			fileDetails.ShowDialog();
+			fileDetails.Dispose();
 		}
 
 		private void listView1_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
@@ -487,6 +488,7 @@ namespace ArmorGuard.Forms.app
 			FolderDetails fileDetails = new FolderDetails();
 			Global.FolderSelected = this.fileDetails.Id;
 			fileDetails.ShowDialog();
+			fileDetails.Dispose();
 		}
 
 		private void iconMenuItemNewFolder_Click(object sender, EventArgs e)
@@ -494,6 +496,7 @@ namespace ArmorGuard.Forms.app
 			Form newFolderDialog = new FormFolder();
 			newFolderDialog.FormClosing += new FormClosingEventHandler(newFolderDialogFormClosing);
 			newFolderDialog.ShowDialog();
+			newFolderDialog.Dispose();
 
 		}
 
@@ -800,6 +803,7 @@ namespace ArmorGuard.Forms.app
 		{
 			ShareForm shareform = new ShareForm();
 			shareform.ShowDialog();
+			shareform.Dispose();
 		}
 
 		private void MenuItemShareFile_Click(object sender, EventArgs e)
@@ -808,6 +812,7 @@ namespace ArmorGuard.Forms.app
 			Global.FileSelected = fileDetails.Id;
 			ShareForm shareform = new ShareForm();
 			shareform.ShowDialog();
+			shareform.Dispose();
 		}
 
 		private void MenuItemCopy_Click(object sender, EventArgs e)
@@ -820,6 +825,7 @@ namespace ArmorGuard.Forms.app
 		{
 			CopyFile copyForm = new CopyFile();
 			copyForm.ShowDialog();
+			copyForm.Dispose();
 			// Paste is disabled again once the dialog closes, whatever it did, until the next
 			// Copy.
 			MenuItemPaste.Enabled = false;
@@ -1049,10 +1055,12 @@ namespace ArmorGuard.Forms.app
 			{
 				Form initialsettingsDialog = new StartupSettings();
 				initialsettingsDialog.ShowDialog();
+				initialsettingsDialog.Dispose();
 				Form newFolderDialog = new FormFolder();
 				newFolderDialog.FormClosing += new FormClosingEventHandler(newFolderDialogFormClosing);
 				newFolderDialog.ControlBox = false;
 				newFolderDialog.ShowDialog();
+				newFolderDialog.Dispose();
 
 			}
 
@@ -1117,6 +1125,7 @@ namespace ArmorGuard.Forms.app
 			Form newFolderDialog = new FormFolder();
 			newFolderDialog.FormClosing += new FormClosingEventHandler(newFolderDialogFormClosing);
 			newFolderDialog.ShowDialog();
+			newFolderDialog.Dispose();
 		}
 
 		private void newFolderDialogFormClosing(object sender, FormClosingEventArgs e)
