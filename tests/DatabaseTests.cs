@@ -19,13 +19,17 @@ namespace Tests
         [Fact]
         public void Folders_InsertListRecentAndValidateName()
         {
-            int a = TestData.Folder("Accounts");
-            int b = TestData.Folder("Tax", a);
-            TestData.Folder("2024", b);
+            int a = TestData.Folder("Accounts", createdOn: "2023-12-01 09:00:00");
+            int b = TestData.Folder("Tax", a, createdOn: "2024-01-05 09:00:00");
+            TestData.Folder("2024", b, createdOn: "2022-05-05 09:00:00");
 
             Assert.Equal(new[] { "Accounts" }, Column(db.GetFolders(), "folder_name"));
             Assert.Equal(new[] { "Tax" }, Column(db.GetFolders(a), "folder_name"));
-            Assert.Equal(3, db.GetFolders(b, "recent").Rows.Count);
+            foreach (string date in new[] { "2024-02-10", "2023-11-30", "2024-03-01" })
+            {
+                TestData.Folder(date, b, createdOn: date + " 09:00:00");
+            }
+            Assert.Equal(new[] { "2024-03-01", "2024-02-10", "Tax", "Accounts", "2023-11-30" }, Column(db.GetFolders(b, "recent"), "folder_name"));
             Assert.Matches(@"^\d\d-\d\d-\d{4} \d\d:\d\d [AP]M$", db.GetFolder(a).Rows[0]["created_on"].ToString());
             Assert.Equal(1, db.ValidateFolderName(a, "Tax").Rows.Count);
             Assert.Equal(0, db.ValidateFolderName(0, "Tax").Rows.Count);
@@ -98,7 +102,13 @@ namespace Tests
             Assert.Equal("03-14-2024 02:05 PM", row["uploaded_on"]);
             Assert.Equal(new[] { "ledger_0", "ledger_1", "ledger_2" }, Column(db.GetBtoZRecords("", file), "record_name"));
             Assert.Equal(new[] { "ledger", "notes" }, Column(db.GetFiles("", folder, ""), "file_name"));
-            Assert.Equal("2048 bits", db.GetFiles("", 0, "recent").Rows[0]["block_size"]);
+            foreach (string date in new[] { "2023-12-31", "2024-11-02", "2022-01-01", "2024-03-20" })
+            {
+                TestData.File(folder + 1, date, uploadedOn: date + " 09:00:00");
+            }
+            DataTable recent = db.GetFiles("", 0, "recent");
+            Assert.Equal(new[] { "11-02-2024 09:00 AM", "03-20-2024 09:00 AM", "03-14-2024 02:05 PM", "03-14-2024 02:05 PM", "12-31-2023 09:00 AM" }, Column(recent, "uploaded_on"));
+            Assert.Equal("2048 bits", recent.Rows[0]["block_size"]);
             Assert.Equal(1, db.ValidateFileName(folder, "ledger").Rows.Count);
             Assert.Equal(0, db.ValidateFileName(folder + 1, "ledger").Rows.Count);
         }

@@ -103,6 +103,7 @@ namespace Tests
         {
             int a = TestData.Folder("Accounts", blockLength: "Manual", blockLengthValue: 8192, encryptionType: 2);
             TestData.File(a, "ledger");
+            TestData.Folder("Inner", TestData.Folder("Other"));
             Open();
             OpenFileDialog dialog = Ui.Field<OpenFileDialog>(form, "openFileDialog1");
             Func<string, string> upload = path => Ui.Run(() => { dialog.FileName = path; Ui.Click(form, "ButtonUpload"); }).Single();
@@ -114,6 +115,7 @@ namespace Tests
             Assert.Equal("Error! File name already exist.", upload(Write("ledger.txt", 10)));
             Assert.Equal(0, db.getUploadQueue("", "").Rows.Count);
 
+            Expand(Tree.Nodes[0].Nodes[1]);
             Assert.Equal("File(s) are added to the queue successfully.", upload(Path.Combine(work, "notes.txt")));
             DataRow queued = TestData.Queued();
             Assert.Equal(new object[] { 0, a, Path.Combine(work, "notes.txt"), "Manual", 8192, 2, "Pending" },
@@ -152,7 +154,7 @@ namespace Tests
                 List.Items[0].Selected = true;
                 Ui.Field<ToolStripMenuItem>(form, "iconMenuItemDownload").PerformClick();
             });
-            Assert.Equal(new object[] { file, 1, Settings.Default.DownloadPath, "Pending" }, new[] { "file_id", "operation", "source_file", "status" }.Select(column => TestData.Queued()[column]));
+            Assert.Equal(new object[] { file, 1, Settings.Default.DownloadPath, 1, "Pending" }, new[] { "file_id", "operation", "source_file", "encryption_type", "status" }.Select(column => TestData.Queued()[column]));
 
             Select(Tree.Nodes[0].Nodes[0]);
             Ui.Run(() => Ui.Field<ToolStripMenuItem>(form, "MenuFolderDownload").PerformClick());
@@ -168,17 +170,21 @@ namespace Tests
             int c = TestData.Folder("2024", b);
             int ledger = TestData.File(a, "ledger");
             int inSubFolder = TestData.File(c, "return");
+            int inFolder = TestData.File(b, "notes");
             Open();
 
             Select(Tree.Nodes[0].Nodes[0]);
+            Assert.Empty(Ui.Run(() => Ui.Call(form, "listView1_KeyUp", List, new KeyEventArgs(Keys.Delete))));
+            Assert.Equal(1, db.GetFolder(a).Rows.Count);
             Ui.Run(() => List.Items[0].Selected = true);
             Assert.Equal(new[] { "Do you really want to delete this file?" }, Ui.Run(() => Ui.Field<ToolStripMenuItem>(form, "iconMenuDeleteFile").PerformClick()));
             Assert.Equal(0, db.GetFile(ledger).Rows.Count);
             Assert.Empty(Listed);
 
             Select(Expand(Tree.Nodes[0].Nodes[0]).Nodes[0]);
+            Ui.Run(() => List.Items[0].Selected = true);
             Ui.Run(() => Ui.Field<ToolStripMenuItem>(form, "iconMenuItemFolderDelete").PerformClick());
-            Assert.Equal(0, db.GetFile(inSubFolder).Rows.Count);
+            Assert.Equal(0, db.GetFile(inSubFolder).Rows.Count + db.GetFile(inFolder).Rows.Count);
             Assert.Equal(0, db.GetFolders(a).Rows.Count + db.GetFolders(b).Rows.Count);
             Assert.Equal(0, Tree.Nodes[0].Nodes[0].Nodes.Count);
         }
@@ -190,12 +196,29 @@ namespace Tests
             int b = TestData.Folder("Tax");
             TestData.Folder("Inner", b);
             int file = TestData.File(a, "ledger");
+            int second = TestData.File(a, "notes");
+            db.InsertContactGroup(new ContactGroup(0, "Family", 1));
             Open();
             var move = new DragEventArgs(null, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move);
 
             Select(Tree.Nodes[0].Nodes[0]);
-            Ui.Run(() => Ui.Call(form, "dragdropFiletoFolder", List.Items[0], Tree.Nodes[0].Nodes[1], move));
-            Assert.Equal(b, Convert.ToInt32(db.GetFile(file).Rows[0]["folder_id"]));
+            foreach (TreeNode nowhere in new[] { Tree.Nodes[0], null })
+            {
+                Ui.Run(() => Ui.Call(form, "dragdropFiletoFolder", List.Items[0], nowhere, move));
+            }
+            foreach (TreeNode nowhere in new[] { Tree.Nodes[1].Nodes[0], null })
+            {
+                Ui.Run(() => Ui.Call(form, "dragdropFoldertoFolder", Tree.Nodes[0].Nodes[0], nowhere, move));
+            }
+            Assert.Equal(new[] { a, a, 0 }, new[] { Convert.ToInt32(db.GetFile(file).Rows[0]["folder_id"]), Convert.ToInt32(db.GetFile(second).Rows[0]["folder_id"]), Convert.ToInt32(db.GetFolder(a).Rows[0]["parent_id"]) });
+
+            Ui.Run(() =>
+            {
+                var point = Tree.PointToScreen(Tree.Nodes[0].Nodes[1].Bounds.Location);
+                var data = new DataObject(List.Items.Cast<ListViewItem>().ToArray());
+                Ui.Call(form, "treeView1_DragDrop", Tree, new DragEventArgs(data, 0, point.X + 2, point.Y + 2, DragDropEffects.Move, DragDropEffects.Move));
+            });
+            Assert.Equal(new[] { b, b }, new[] { file, second }.Select(id => Convert.ToInt32(db.GetFile(id).Rows[0]["folder_id"])));
             Assert.Empty(Listed);
 
             Ui.Run(() => Ui.Call(form, "dragdropFoldertoFolder", Tree.Nodes[0].Nodes[0], Tree.Nodes[0].Nodes[1], move));
@@ -315,8 +338,11 @@ namespace Tests
         {
             int a = TestData.Folder("Accounts");
             TestData.Folder("Tax");
+            int inner = TestData.Folder("2024", a);
+            TestData.Folder("2025", a);
             Open();
             TreeNode node = Tree.Nodes[0].Nodes[0];
+            Select(node);
             Func<string, Tuple<bool, string>> rename = label =>
             {
                 bool cancelled = false;
@@ -339,6 +365,11 @@ namespace Tests
             Assert.Equal("Accounts", db.GetFolder(a).Rows[0]["folder_name"]);
             Assert.Equal(Tuple.Create(false, "Success! Folder name renamed successfully."), rename("Taxes"));
             Assert.Equal("Taxes", db.GetFolder(a).Rows[0]["folder_name"]);
+
+            node = Expand(node).Nodes[0];
+            Select(node);
+            Assert.Equal(Tuple.Create(true, "Error! Folder name already exist."), rename("2025"));
+            Assert.Equal(inner, Global.CurrentFolder);
         }
 
         [Fact]

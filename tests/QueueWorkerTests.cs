@@ -49,7 +49,7 @@ namespace Tests
         public void UploadThenDownloadCopyAndShare()
         {
             Database db = TestData.Reset();
-            JObject user = (JObject)SignIn()["data"][0];
+            JObject user = (JObject)SignIn("john.roe@example.com", "vault-pass-2")["data"][0];
             int folder = TestData.Folder("Accounts");
             int target = TestData.Folder("Copies");
             string work = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -58,16 +58,19 @@ namespace Tests
             new Random(7).NextBytes(bytes);
             File.WriteAllBytes(Path.Combine(work, "ledger.bin"), bytes);
             db.InsertContactGroup(new ContactGroup(0, "Family", 1));
-            TestData.Contact(2, "John", 1, "john.roe@example.com");
+            TestData.Contact(1, "Jane", 1, "jane.doe@example.com");
 
             LvAPI worker = new LvAPI();
             worker.doTask((string)user["customer_id"], (string)user["token"]);
             try
             {
+                // A job that fails and a copy of a file that is gone: the queue goes on past both.
+                Enqueue(db, 0, folder, 0, "", Path.Combine(work, "missing.bin"));
+                Enqueue(db, 999, target, 2, "", "gone.bin");
                 WaitFor(Enqueue(db, 0, folder, 0, "", Path.Combine(work, "ledger.bin")));
                 DataRow file = db.GetFiles("", folder, "").Rows[0];
                 int fileId = Convert.ToInt32(file["file_id"]);
-                Assert.Equal(new object[] { "ledger", "bin", "3", "4096 bits", "1" }, new[] { file["file_name"], file["file_type"], file["no_of_blocks"].ToString(), file["block_size"], file["customer_id"].ToString() });
+                Assert.Equal(new object[] { "ledger", "bin", "3", "4096 bits", "2" }, new[] { file["file_name"], file["file_type"], file["no_of_blocks"].ToString(), file["block_size"], file["customer_id"].ToString() });
                 Assert.Equal(3, db.GetBtoZRecords("", fileId).Rows.Count);
                 Assert.StartsWith("https://portal.example/armorguard-report/", file["report_url"].ToString());
                 Assert.True(File.Exists(Path.Combine(StorageServer.DataFolder, file["a_record"] + ".zip")));
@@ -78,14 +81,14 @@ namespace Tests
 
                 WaitFor(Enqueue(db, fileId, target, 2, "", "ledger.bin"));
                 DataRow copy = db.GetFiles("", target, "").Rows[0];
-                Assert.Equal("ledger", copy["file_name"]);
+                Assert.Equal(new[] { "ledger", "2" }, new[] { copy["file_name"], copy["customer_id"] }.Select(value => value.ToString()));
                 Assert.NotEqual(file["a_record"], copy["a_record"]);
                 Assert.Equal(3, db.GetBtoZRecords("", Convert.ToInt32(copy["file_id"])).Rows.Count);
 
-                WaitFor(Enqueue(db, fileId, 0, 3, "2", "ledger"));
-                Assert.Equal(new[] { "2" }, db.GetSharedWithContacts(fileId).Rows.Cast<DataRow>().Select(row => row["contact_id"].ToString()));
-                Assert.Contains("sender 1 receiver 2", StorageServer.Read("notifications.log"));
-                Assert.Contains(JObject.Parse(Api.getSyncData("2").Result)["data"], record => (string)record["Parent_a_record"] == file["a_record"].ToString());
+                WaitFor(Enqueue(db, fileId, 0, 3, "1", "ledger"));
+                Assert.Equal(new[] { "1" }, db.GetSharedWithContacts(fileId).Rows.Cast<DataRow>().Select(row => row["contact_id"].ToString()));
+                Assert.Contains("sender 2 receiver 1", StorageServer.Read("notifications.log"));
+                Assert.Contains(JObject.Parse(Api.getSyncData("1").Result)["data"], record => (string)record["Parent_a_record"] == file["a_record"].ToString());
             }
             finally
             {

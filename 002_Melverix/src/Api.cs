@@ -30,7 +30,6 @@ namespace Melverix
         }
 
         private static HttpClient client = new HttpClient();
-        private static HttpResponseMessage response = new HttpResponseMessage();
         private static CybeRo.Database db = new CybeRo.Database();
         private static Logger logger = new Logger();
 
@@ -47,7 +46,7 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointWebsite + "login", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointWebsite + "login", input);
                 var content = response.Content;
                 var data = await content.ReadAsStringAsync();
 
@@ -75,7 +74,7 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointWebsite + "fileShareEmailNotify", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointWebsite + "fileShareEmailNotify", input);
                 var content = response.Content;
                 var data = await content.ReadAsStringAsync();
 
@@ -103,7 +102,7 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointWebsite + "otp-verify", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointWebsite + "otp-verify", input);
                 var content = response.Content;
                 var data = await content.ReadAsStringAsync() ;
 
@@ -130,7 +129,9 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointWebsite + "resend-otp", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointWebsite + "resend-otp", input);
+                if (!response.IsSuccessStatusCode)
+                    return $"Failed to resend OTP. Status code: {response.StatusCode}";
 
             }
             catch (Exception ex)
@@ -157,7 +158,7 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointWebsite + "add-new-contact", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointWebsite + "add-new-contact", input);
                 var content = response.Content;
                 var data = await content.ReadAsStringAsync();
                 Console.WriteLine(data);
@@ -182,7 +183,7 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointPrimaryServer + "syncData", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointPrimaryServer + "syncData", input);
                 var content = response.Content;
                 var data = await content.ReadAsStringAsync();
 
@@ -209,7 +210,7 @@ namespace Melverix
                 };
 
                 var input = new FormUrlEncodedContent(inputData);
-                response = await client.PostAsync(baseEndPointPrimaryServer + "postSyncStatus", input);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointPrimaryServer + "postSyncStatus", input);
                 var content = response.Content;
                 var data = await content.ReadAsStringAsync();
 
@@ -361,6 +362,7 @@ namespace Melverix
                 formData.Add(fileStreamContent, "userfile", file.a_record + ".zip");
 
                 bool keepTracking = true;
+                HttpResponseMessage response;
                 Task.Run(() => {
                     progressTracker(file.filequeue_id, fileToUpload, ref keepTracking);
                 });
@@ -375,6 +377,7 @@ namespace Melverix
                 {
                     keepTracking = false;
                     fileToUpload.Dispose();
+                    formData.Dispose();
                 }
 
                 // Reading the response content as string
@@ -444,7 +447,7 @@ namespace Melverix
                 formData.Add(new StringContent(block_size), "block_size");
 
                 // Sending the HTTP POST request to the specified endpoint
-                response = await client.PostAsync(baseEndPointPrimaryServer + "deleteFile", formData);
+                HttpResponseMessage response = await client.PostAsync(baseEndPointPrimaryServer + "deleteFile", formData);
 
                 // Reading the response content as string
                 var content = response.Content;

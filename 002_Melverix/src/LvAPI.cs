@@ -125,7 +125,7 @@ namespace Melverix
                 GlobalCustomerID = customer_id;
                 GlobalCustomerSessionToken = CustomerSessionToken;
                 // TaskList is not awaited, so the queue loop runs on while the engine connect
-                // below is made, and its exceptions are not seen by this try block.
+                // below is made; the loop logs a job's exception itself and goes on.
                 TaskList();
                 connectLabview();
 
@@ -184,15 +184,15 @@ namespace Melverix
         }
         /// <summary>
         /// This loop takes one queued row at a time and sends it by its operation code: 0 is
-        /// Upload, 1 is Download, 2 is Copy and 3 is Share. It runs until _isProcessing is cleared,
-        /// and any exception from a job ends the loop and is rethrown.
+        /// Upload, 1 is Download, 2 is Copy and 3 is Share. It runs until _isProcessing is cleared;
+        /// an exception from a job is logged and the loop goes on to the next row.
         /// </summary>
         public async Task TaskList()
         {
-            try
+            while (_isProcessing)
             {
 
-                while (_isProcessing)
+                try
                 {
                     await Task.Run(async () =>
                    {
@@ -266,10 +266,10 @@ namespace Melverix
                             // gives one empty entry, and Convert.ToInt32 on that entry in the loop
                             // below would throw.
                             customerSharedNewlyAddedList = dt.Rows[0]["share_id"].ToString().Split(',').ToList<string>();
+                            await db.UpdateFileInQueue(FileQueue_Id, "Downloading", 0);
                             if (fileDT.Rows.Count > 0)
                             {
 
-                                await db.UpdateFileInQueue(FileQueue_Id, "Downloading", 0);
                                 string _aRecord = fileDT.Rows[0]["a_record"].ToString();
                                 string block_size = fileDT.Rows[0]["block_size"].ToString();
                                 var api_response = await Api.decodeFile(_aRecord, block_size, FileQueue_Id, GlobalCustomerSessionToken);
@@ -332,7 +332,7 @@ namespace Melverix
                                     await Api.FileShareNotification(dt.Rows[0]["customer_id"].ToString(), contact);
                                 }
                                 // Complete is written only when the file row was found. If it was
-                                // not, the queue row keeps its earlier status.
+                                // not, the queue row stays "Downloading", so the loop moves on.
                                 await db.UpdateFileInQueue(FileQueue_Id, "Complete", 100);
                             }
 
@@ -341,11 +341,10 @@ namespace Melverix
                     }
                     });
                 }
-            }
-            catch (Exception ex)
-            {
-                logger.WriteLog("Task List Exception: " + ex.Message);
-                throw;
+                catch (Exception ex)
+                {
+                    logger.WriteLog("Task List Exception: " + ex.Message);
+                }
             }
 
         }
@@ -359,9 +358,9 @@ namespace Melverix
             try
             {
                 DataTable fileDT = db.GetFile(Convert.ToInt32(dt.Rows[0]["file_id"]));
+                await db.UpdateFileInQueue(FileQueue_Id, "Decoding", 0);
                 if (fileDT.Rows.Count > 0)
                 {
-                    await db.UpdateFileInQueue(FileQueue_Id, "Decoding", 0);
                     string _aRecord = fileDT.Rows[0]["a_record"].ToString();
                     string block_size = fileDT.Rows[0]["block_size"].ToString();
                     var api_response = await Api.decodeFile(_aRecord, block_size, FileQueue_Id, GlobalCustomerSessionToken);
@@ -372,7 +371,7 @@ namespace Melverix
                     // output and an empty contact list.
                     file_list = new string[] { _aRecord, Path.GetTempPath().ToString(), json.data.b_z_records, json.data.key_A, Path.GetTempPath() + _aRecord + ".zip", json.data.filename, "" };
 
-                    _fileProcessing = false;
+                    _fileProcessing = true;
                     Task.Run(async () =>
                     {
                         await updateProgress();
@@ -403,6 +402,7 @@ namespace Melverix
                     Console.WriteLine("Before Upload" + DateTime.Now.ToString());
 
                     LabVIEWExports.dotnet_Input_stop(1, file_list, blockLength, this.CurrentFolderEncryptionType, out status, out aRecord, out B2ZRecords, out blockSize, out reportUrl);
+                    _fileProcessing = false;
 
                     await db.UpdateFileInQueue(FileQueue_Id, "Encoding", 100);
 
@@ -419,7 +419,7 @@ namespace Melverix
                     psFile fileData = new psFile("", this.B2ZRecords[3], (this.B2ZRecords[4]), this.B2ZRecords[6], this.B2ZRecords[5], DateTime.Now.ToString("HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd"), index10[0], index10[1], "", "", this.B2ZRecords[11], this.reportUrl, this.B2ZRecords[0], FileQueue_Id, this.B2ZRecords[7], "");
                     string result = await Api.encodeFile(fileData, GlobalCustomerSessionToken);
 
-                    CybeRo.Models.File file = new CybeRo.Models.File(filenameNoEx, fileExt, fileLen, ParamBlockLength, CurrentFolderBlockLengthValue, CurrentFolderEncryptionType, "256", no_of_subBlocks, blockSize, FolderId, 1, this.aRecord, 0, 0, this.reportUrl, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "");
+                    CybeRo.Models.File file = new CybeRo.Models.File(filenameNoEx, fileExt, fileLen, ParamBlockLength, CurrentFolderBlockLengthValue, CurrentFolderEncryptionType, "256", no_of_subBlocks, blockSize, FolderId, Convert.ToInt32(GlobalCustomerID), this.aRecord, 0, 0, this.reportUrl, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "");
                     int file_id = db.InsertFile(file);
                     // Field 6 is a comma-separated list with one entry for each sub-block row
                     // stored under the new file_id.

@@ -210,8 +210,8 @@ namespace ArmorGuard.Forms.app
 
 			Database db = new Database();
 
-			// Type 0 tags come from tree folder nodes and type 1 from list items, so this branch
-			// depends on the last selection being a folder in the tree.
+			// Type 0 tags come from tree folder nodes and type 1 from list items. The folder menu
+			// sets the tree's folder, and the list acts only on a selection, which sets its file.
 			if (fileDetails.type == 0)
 			{
 				DataTable dt_folders = new DataTable();
@@ -410,7 +410,10 @@ namespace ArmorGuard.Forms.app
 
 		private void iconMenuDeleteFile_Click(object sender, EventArgs e)
 		{
-			deleteFileFolder();
+			if (listView1.SelectedItems.Count > 0)
+			{
+				deleteFileFolder();
+			}
 		}
 
 		private void iconMenuReport_Click(object sender, EventArgs e)
@@ -480,6 +483,7 @@ namespace ArmorGuard.Forms.app
 
 		private void iconMenuItem2_Click(object sender, EventArgs e)
 		{
+			fileDetails = (TagFileFolder)treeView1.SelectedNode.Tag;
 			deleteFileFolder();
 		}
 
@@ -542,7 +546,9 @@ namespace ArmorGuard.Forms.app
 
 			// Get the node at the current location
 			// See if a node is currently selected 
-			if (!draggedNode.Equals(targetNode) && !ContainsNode(draggedNode, targetNode))
+			// A drop on empty tree space, on a contact or group node, or of a node that is not a
+			// folder moves nothing.
+			if (targetNode != null && !(targetNode.Tag is TagContact) && draggedNode.Tag is TagFileFolder && !draggedNode.Equals(targetNode) && !ContainsNode(draggedNode, targetNode))
 			{
 				if (e.Effect == DragDropEffects.Move)
 				{
@@ -585,8 +591,9 @@ namespace ArmorGuard.Forms.app
 				{
 					// Default object ToString returns the full type name. The check therefore
 					// holds only while TagFileFolder keeps that name and namespace and does not
-					// override ToString. Contact nodes carry TagContact and fail it.
-					if (targetNode.Tag.ToString() == "ArmorGuard.TagFileFolder" && draggedNode.Tag.ToString() == "ArmorGuard.TagFileFolder")
+					// override ToString. Contact nodes carry TagContact and fail it, and so do a
+					// root node (no Tag) and empty tree space (no node).
+					if (targetNode?.Tag?.ToString() == "ArmorGuard.TagFileFolder" && draggedNode.Tag.ToString() == "ArmorGuard.TagFileFolder")
 					{
 						TagFileFolder targetfolder = (TagFileFolder)targetNode.Tag;
 						TagFileFolder fileItem = (TagFileFolder)draggedNode.Tag;
@@ -612,12 +619,12 @@ namespace ArmorGuard.Forms.app
 			// Select the node at the current location
 			TreeNode targetNode = treeView1.GetNodeAt(targetPoint);
 
-			ListViewItem draggedNode1 = (ListViewItem)e.Data.GetData(typeof(ListViewItem));
+			ListViewItem[] draggedNodes1 = (ListViewItem[])e.Data.GetData(typeof(ListViewItem[]));
 			TreeNode draggedNode = (TreeNode)e.Data.GetData(typeof(TreeNode));
 
 			// When both formats are present, "treeview" wins because it is assigned last. With
 			// neither, the value from the previous drop is kept.
-			if (draggedNode1 != null)
+			if (draggedNodes1 != null)
 			{
 				dragdropControl = "listview";
 			}
@@ -634,7 +641,10 @@ namespace ArmorGuard.Forms.app
 			}
 			else
 			{
-				dragdropFiletoFolder(draggedNode1, targetNode, e);
+				foreach (ListViewItem draggedNode1 in draggedNodes1 ?? new ListViewItem[0])
+				{
+					dragdropFiletoFolder(draggedNode1, targetNode, e);
+				}
 			}
 		}
 
@@ -662,7 +672,7 @@ namespace ArmorGuard.Forms.app
 			{
 				ListViewItem draggedNode;
 
-				draggedNode = (ListViewItem)e.Data.GetData(typeof(ListViewItem));
+				draggedNode = ((ListViewItem[])e.Data.GetData(typeof(ListViewItem[])))[0];
 
 				TagFileFolder fileItem = (TagFileFolder)draggedNode.Tag;  //1 file and 0 for folder
 				TagFileFolder fileToMoveTo = (TagFileFolder)info.Item.Tag;
@@ -829,7 +839,10 @@ namespace ArmorGuard.Forms.app
 			// Paste is disabled again once the dialog closes, whatever it did, until the next
 			// Copy.
 			MenuItemPaste.Enabled = false;
-			MessageBox.Show("Success! File added to the queue.", "Notification", MessageBoxButtons.OK, MessageBoxIcon.Information);
+			if (copyForm.DialogResult == DialogResult.OK)
+			{
+				MessageBox.Show("Success! File added to the queue.", "Notification", MessageBoxButtons.OK, MessageBoxIcon.Information);
+			}
 		}
 
 		private void MenuFolderDownload_Click(object sender, EventArgs e)
@@ -860,8 +873,9 @@ namespace ArmorGuard.Forms.app
 
 		private void listView1_KeyUp(object sender, KeyEventArgs e)
 		{
-			// This matches the key by name, the same as Keys.Delete.
-			if (e.KeyCode.ToString() == "Delete")
+			// This matches the key by name, the same as Keys.Delete. Only selected files are
+			// deleted from the list, never the folder selected in the tree.
+			if (e.KeyCode.ToString() == "Delete" && listView1.SelectedItems.Count > 0)
 			{
 				deleteFileFolder();
 			}
@@ -896,7 +910,7 @@ namespace ArmorGuard.Forms.app
 					TagFileFolder fileDetails = new TagFileFolder();
 					fileDetails = (TagFileFolder)listitem.Tag;
 
-					Models.FileQueue file = new Models.FileQueue(0, fileDetails.Id, Global.CurrentFolder, 1, 0, "", Global.getDownloadPath(), fileDetails.blockLength, fileDetails.blockLengthValue, (int)Global.CurrentFolderEncryptionType, "Pending", 0, "");
+					Models.FileQueue file = new Models.FileQueue(0, fileDetails.Id, Global.CurrentFolder, 1, 0, "", Global.getDownloadPath(), fileDetails.blockLength, fileDetails.blockLengthValue, fileDetails.encryptionType, "Pending", 0, "");
 					db.AddFileInQueue(file);
 				}
 			}
@@ -911,10 +925,8 @@ namespace ArmorGuard.Forms.app
 		{
 			// DoDragDrop returns only after the drop or cancel, so privateDrag is true exactly
 			// while this drag runs. listView1_DragEnter grants an effect only then, so drags from
-			// outside the list get none.
+			// outside the list get none. The one drag carries every selected item.
 			privateDrag = true;
-			DoDragDrop(e.Item, DragDropEffects.Move);
-			privateDrag = false;
 
 			Console.WriteLine("1");
 
@@ -930,6 +942,7 @@ namespace ArmorGuard.Forms.app
 			}
 
 			listView1.DoDragDrop(myItems, DragDropEffects.Move);
+			privateDrag = false;
 		}
 
 		private void populateData(string requestType = "folder", int contact_id = 0)
@@ -1076,16 +1089,13 @@ namespace ArmorGuard.Forms.app
 				{
 					TagFileFolder fileDetails = new TagFileFolder();
 					fileDetails = (TagFileFolder)e.Node.Tag;
-					// Expanding a folder also makes it Global.CurrentFolder, even if it is not
-					// selected.
-					Global.CurrentFolder = fileDetails.Id;
 
 					// Clearing first replaces the untagged placeholder children, and expanding
 					// twice does not duplicate them.
 					e.Node.Nodes.Clear();
 
 					Database db = new Database();
-					DataTable dt = db.GetFolders(Global.CurrentFolder);
+					DataTable dt = db.GetFolders(fileDetails.Id);
 					foreach (DataRow row in dt.Rows)
 					{
 						TreeNode treeNode = new TreeNode(row["folder_name"].ToString());
@@ -1234,17 +1244,17 @@ namespace ArmorGuard.Forms.app
 							fileDetails = (TagFileFolder)e.Node.Tag;
 
 							// Level-1 folders sit under a root node that has no TagFileFolder, so
-							// no parent Id is read for them. Deeper folders point
-							// Global.CurrentFolder at their parent, so the duplicate check runs
-							// against siblings. This changes the global as a side effect.
+							// their parent is 0. Deeper folders take their parent's Id, so the
+							// duplicate check runs against siblings.
+							int parent = 0;
 							if (e.Node.Level > 0 && e.Node.Level != 1)
 							{
 								TagFileFolder fileDetails2 = new TagFileFolder();
 								fileDetails2 = (TagFileFolder)e.Node.Parent.Tag;
-								Global.CurrentFolder = fileDetails2.Id;
+								parent = fileDetails2.Id;
 							}
 
-							DataTable datatable = db.ValidateFolderName(Global.CurrentFolder, name);
+							DataTable datatable = db.ValidateFolderName(parent, name);
 
 							if (datatable.Rows.Count > 0)
 							{

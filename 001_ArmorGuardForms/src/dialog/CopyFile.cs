@@ -73,6 +73,7 @@ namespace ArmorGuard.Forms.dialog
                         Convert.ToInt32(dtFileInfo.Rows[0]["block_length_value"]),
                        Convert.ToInt32(dtFileInfo.Rows[0]["encryption_type"]), "Pending",0, "");
             db.AddFileInQueue(fq);
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
 
@@ -90,6 +91,7 @@ namespace ArmorGuard.Forms.dialog
                        Convert.ToInt32(dtFolderInfo.Rows[0]["block_length_value"]),
                       Convert.ToInt32(dtFolderInfo.Rows[0]["encryption_type"]), "Pending",0, "");
             db.AddFileInQueue(fq);
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
 

@@ -146,7 +146,11 @@ namespace ArmorGuard.Forms.dialog
                 DataTable contacts = db.GetContacts(Convert.ToInt32(cbContactGroup.SelectedValue),
                     "true");
                 // Rebuilding the list drops the ticks from the previous group, and Select All is
-                // not reapplied to the new contacts.
+                // not reapplied to the new contacts. The previous group's controls are disposed.
+                foreach (Control oldContact in this.flowLayoutContacts.Controls.Cast<Control>().ToList())
+                {
+                    oldContact.Dispose();
+                }
                 this.flowLayoutContacts.Controls.Clear();
                 if (contacts.Rows.Count > 0)
                 {

@@ -123,8 +123,8 @@ namespace CybeRo
                     {
                         // FORMAT returns text, so created_on reaches the caller as a 12-hour
                         // string such as "03-14-2024 02:05 PM" rather than as a DateTime. The
-                        // ORDER BY still sorts on the stored column.
-                        getQueryString = "SELECT TOP (5) folder_id, folder_name, block_length, block_length_value, encryption_type, customer_id, parent_id, FORMAT(created_on,'MM-dd-yyyy hh:mm tt') as created_on from [folder] WHERE is_deleted=0 ORDER BY created_on DESC";
+                        // ORDER BY names the table's column, so it sorts on the stored date.
+                        getQueryString = "SELECT TOP (5) folder_id, folder_name, block_length, block_length_value, encryption_type, customer_id, parent_id, FORMAT(created_on,'MM-dd-yyyy hh:mm tt') as created_on from [folder] WHERE is_deleted=0 ORDER BY [folder].created_on DESC";
                         cmd.CommandText = getQueryString;
                     }
                     else
@@ -710,8 +710,8 @@ namespace CybeRo
         }
 
         /// <summary>
-        /// In "recent" mode folder_id is ignored. The sort on uploaded_on is ascending, so TOP (5)
-        /// takes the five earliest uploads among live files. The name column is NULL when
+        /// In "recent" mode folder_id is ignored. The sort on the stored uploaded_on is descending,
+        /// so TOP (5) takes the five latest uploads among live files. The name column is NULL when
         /// customer_id matches no contact.
         /// </summary>
         public DataTable GetFiles(string Token, int folder_id, string requestType)
@@ -733,7 +733,7 @@ namespace CybeRo
                         getQueryString = "SELECT TOP (5) file_id, starred, file_name, file_type, file_size, block_length, block_length_value, encryption_type, encryption_bits, " +
                                         "no_of_blocks, CONCAT(block_size,' bits') as block_size, folder_id, a_record, customer_id,report_url, FORMAT(uploaded_on,'MM-dd-yyyy hh:mm tt') as uploaded_on, accessed_on, " +
                                         "(SELECT CONCAT(firstname,' ',lastname) FROM [contact] where contact_id=customer_id) as name " +
-                                        "FROM [file] WHERE is_deleted=0 ORDER BY uploaded_on";
+                                        "FROM [file] WHERE is_deleted=0 ORDER BY [file].uploaded_on DESC";
                         cmd.CommandText = getQueryString;
                     }
                     else
@@ -1294,21 +1294,22 @@ namespace CybeRo
         {
             try
             {
-                SqlConnection sqlConnection = new SqlConnection(_connectionString);
-                sqlConnection.Open();
-                String qry = "UPDATE [file_queue] SET status = 'Pending', progress=0 WHERE status IN ('In Progress', 'Uploading', 'Downloading', 'Encoding', 'Decoding')";
+                using (SqlConnection sqlConnection = new SqlConnection(_connectionString))
+                {
+                    sqlConnection.Open();
+                    String qry = "UPDATE [file_queue] SET status = 'Pending', progress=0 WHERE status IN ('In Progress', 'Uploading', 'Downloading', 'Encoding', 'Decoding')";
 
-                SqlCommand cmd = new SqlCommand(qry, sqlConnection);
+                    SqlCommand cmd = new SqlCommand(qry, sqlConnection);
 
-                SqlDataAdapter sda = new SqlDataAdapter(cmd);
-                SqlDataReader SqlRead = cmd.ExecuteReader();
+                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
+                    SqlDataReader SqlRead = cmd.ExecuteReader();
 
-                DataTable dt = new DataTable();
-                dt.Load(SqlRead);
-                SqlRead.Close();
+                    DataTable dt = new DataTable();
+                    dt.Load(SqlRead);
+                    SqlRead.Close();
 
-                return dt;
-
+                    return dt;
+                }
 
             }
             catch (Exception)
