@@ -376,7 +376,6 @@ namespace Melverix
                 finally
                 {
                     keepTracking = false;
-                    fileToUpload.Dispose();
                     formData.Dispose();
                 }
 
