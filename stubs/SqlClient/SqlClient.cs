@@ -1,6 +1,6 @@
 // Stand-in for SQL Server LocalDB, reached through System.Data.SqlClient: only the members that
 // Database.cs calls. It hands every command on to SQLite (Mono's Mono.Data.Sqlite) in the file that
-// the connection string's AttachDbFilename names, creates that file from the 003 part's schema.sql
+// the connection string's AttachDbFilename names, creates that file from CybeRoModels/schema.sql
 // when it does not exist yet, and translates the T-SQL that Database.cs uses.
 using System.Collections;
 using System.Collections.Generic;
