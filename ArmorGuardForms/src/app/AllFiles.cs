@@ -134,7 +134,7 @@ namespace ArmorGuard.Forms.app
 
 		private ToolStripMenuItem iconMenuItemFolderDelete;
 
-		private ToolStripMenuItem MenuItemFolderDownload;
+		private ToolStripMenuItem MenuItemFolderProperties;
 
 		private ToolStripMenuItem iconMenuItemNewFolder;
 
@@ -431,12 +431,12 @@ namespace ArmorGuard.Forms.app
 
 		private void iconMenuProperties_Click(object sender, EventArgs e)
 		{
-			FileDetails fileDetails = new FileDetails();
+			FileDetails fileDetailsDialog = new FileDetails();
 			Global.FileSelected = selected_fileDetails.Id;
 			Console.WriteLine(Global.FileSelected.ToString() + " ----------------------------");
-			Console.WriteLine(this.fileDetails.Id.ToString() + " " + this.fileDetails.name);
-			fileDetails.ShowDialog();
-			fileDetails.Dispose();
+			Console.WriteLine(fileDetails.Id.ToString() + " " + fileDetails.name);
+			fileDetailsDialog.ShowDialog();
+			fileDetailsDialog.Dispose();
 		}
 
 		private void listView1_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
@@ -481,18 +481,18 @@ namespace ArmorGuard.Forms.app
 			}
 		}
 
-		private void iconMenuItem2_Click(object sender, EventArgs e)
+		private void iconMenuItemFolderDelete_Click(object sender, EventArgs e)
 		{
 			fileDetails = (TagFileFolder)treeView1.SelectedNode.Tag;
 			deleteFileFolder();
 		}
 
-		private void iconMenuItem4_Click(object sender, EventArgs e)
+		private void MenuItemFolderProperties_Click(object sender, EventArgs e)
 		{
-			FolderDetails fileDetails = new FolderDetails();
-			Global.FolderSelected = this.fileDetails.Id;
-			fileDetails.ShowDialog();
-			fileDetails.Dispose();
+			FolderDetails folderDetailsDialog = new FolderDetails();
+			Global.FolderSelected = fileDetails.Id;
+			folderDetailsDialog.ShowDialog();
+			folderDetailsDialog.Dispose();
 		}
 
 		private void iconMenuItemNewFolder_Click(object sender, EventArgs e)
@@ -1458,7 +1458,7 @@ namespace ArmorGuard.Forms.app
 			MenuFolderDownload = new ToolStripMenuItem();
 			MenuItemFolderShare = new ToolStripMenuItem();
 			iconMenuItemFolderDelete = new ToolStripMenuItem();
-			MenuItemFolderDownload = new ToolStripMenuItem();
+			MenuItemFolderProperties = new ToolStripMenuItem();
 			betterFolderBrowser1 = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser(components);
 			splitContainer1 = new SplitContainer();
 			contextMenuStripFile.SuspendLayout();
@@ -1534,7 +1534,7 @@ namespace ArmorGuard.Forms.app
 				iconMenuReport,
 				iconMenuProperties
 			});
-			contextMenuStripFile.Name = "contextMenuStrip1";
+			contextMenuStripFile.Name = "contextMenuStripFile";
 			contextMenuStripFile.Size = new Size(220, 256);
 			contextMenuStripFile.Click += new EventHandler(contextMenuStripFile_Click);
 			contextMenuStripFile.MouseClick += new MouseEventHandler(contextMenuStripFile_MouseClick);
@@ -1741,9 +1741,9 @@ namespace ArmorGuard.Forms.app
 				MenuFolderDownload,
 				MenuItemFolderShare,
 				iconMenuItemFolderDelete,
-				MenuItemFolderDownload
+				MenuItemFolderProperties
 			});
-			contextMenuFolderStrip.Name = "contextMenuStrip1";
+			contextMenuFolderStrip.Name = "contextMenuFolderStrip";
 			contextMenuFolderStrip.Size = new Size(199, 256);
 			iconMenuItemNewFolder.Name = "iconMenuItemNewFolder";
 			iconMenuItemNewFolder.Size = new Size(198, 36);
@@ -1770,11 +1770,11 @@ namespace ArmorGuard.Forms.app
 			iconMenuItemFolderDelete.Name = "iconMenuItemFolderDelete";
 			iconMenuItemFolderDelete.Size = new Size(198, 36);
 			iconMenuItemFolderDelete.Text = "Delete";
-			iconMenuItemFolderDelete.Click += new EventHandler(iconMenuItem2_Click);
-			MenuItemFolderDownload.Name = "MenuItemFolderDownload";
-			MenuItemFolderDownload.Size = new Size(198, 36);
-			MenuItemFolderDownload.Text = "Properties";
-			MenuItemFolderDownload.Click += new EventHandler(iconMenuItem4_Click);
+			iconMenuItemFolderDelete.Click += new EventHandler(iconMenuItemFolderDelete_Click);
+			MenuItemFolderProperties.Name = "MenuItemFolderProperties";
+			MenuItemFolderProperties.Size = new Size(198, 36);
+			MenuItemFolderProperties.Text = "Properties";
+			MenuItemFolderProperties.Click += new EventHandler(MenuItemFolderProperties_Click);
 			betterFolderBrowser1.Multiselect = false;
 			betterFolderBrowser1.RootFolder = "C:\\Users\\Jane Doe\\Desktop";
 			betterFolderBrowser1.Title = "Please select a folder...";
