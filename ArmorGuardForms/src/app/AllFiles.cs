@@ -553,16 +553,16 @@ namespace ArmorGuard.Forms.app
 				if (e.Effect == DragDropEffects.Move)
 				{
 					TagFileFolder targetfolder = (TagFileFolder)targetNode.Tag;
-					TagFileFolder draggednode = (TagFileFolder)draggedNode.Tag;
+					TagFileFolder draggedFolder = (TagFileFolder)draggedNode.Tag;
 
 					// Root nodes carry no Tag, so a drop on a root passes 0 as the new parent.
 					if (targetfolder == null)
 					{
-						Global.moveFolder(draggednode.Id, 0);
+						Global.moveFolder(draggedFolder.Id, 0);
 					}
 					else
 					{
-						Global.moveFolder(draggednode.Id, targetfolder.Id);
+						Global.moveFolder(draggedFolder.Id, targetfolder.Id);
 					}
 
 
@@ -580,23 +580,23 @@ namespace ArmorGuard.Forms.app
 
 		}
 
-		private void dragdropFiletoFolder(ListViewItem draggedNode, TreeNode targetNode, DragEventArgs e)
+		private void dragdropFiletoFolder(ListViewItem draggedItem, TreeNode targetNode, DragEventArgs e)
 		{
 
 			// Get the node at the current location
 			// See if a node is currently selected 
 			if (e.Effect == DragDropEffects.Move)
 			{
-				if (draggedNode != null)
+				if (draggedItem != null)
 				{
 					// Default object ToString returns the full type name. The check therefore
 					// holds only while TagFileFolder keeps that name and namespace and does not
 					// override ToString. Contact nodes carry TagContact and fail it, and so do a
 					// root node (no Tag) and empty tree space (no node).
-					if (targetNode?.Tag?.ToString() == "ArmorGuard.TagFileFolder" && draggedNode.Tag.ToString() == "ArmorGuard.TagFileFolder")
+					if (targetNode?.Tag?.ToString() == "ArmorGuard.TagFileFolder" && draggedItem.Tag.ToString() == "ArmorGuard.TagFileFolder")
 					{
 						TagFileFolder targetfolder = (TagFileFolder)targetNode.Tag;
-						TagFileFolder fileItem = (TagFileFolder)draggedNode.Tag;
+						TagFileFolder fileItem = (TagFileFolder)draggedItem.Tag;
 
 						Global.moveFile(fileItem.Id, targetfolder.Id);
 						populateData("folder", 0);
@@ -606,7 +606,7 @@ namespace ArmorGuard.Forms.app
 			else if (e.Effect == DragDropEffects.Copy)
 			{
 				// Do a copy
-				targetNode.Nodes.Add((TreeNode)draggedNode.Clone());
+				targetNode.Nodes.Add((TreeNode)draggedItem.Clone());
 			}
 
 		}
@@ -619,12 +619,12 @@ namespace ArmorGuard.Forms.app
 			// Select the node at the current location
 			TreeNode targetNode = treeView1.GetNodeAt(targetPoint);
 
-			ListViewItem[] draggedNodes1 = (ListViewItem[])e.Data.GetData(typeof(ListViewItem[]));
+			ListViewItem[] draggedItems = (ListViewItem[])e.Data.GetData(typeof(ListViewItem[]));
 			TreeNode draggedNode = (TreeNode)e.Data.GetData(typeof(TreeNode));
 
 			// When both formats are present, "treeview" wins because it is assigned last. With
 			// neither, the value from the previous drop is kept.
-			if (draggedNodes1 != null)
+			if (draggedItems != null)
 			{
 				dragdropControl = "listview";
 			}
@@ -641,9 +641,9 @@ namespace ArmorGuard.Forms.app
 			}
 			else
 			{
-				foreach (ListViewItem draggedNode1 in draggedNodes1 ?? new ListViewItem[0])
+				foreach (ListViewItem draggedItem in draggedItems ?? new ListViewItem[0])
 				{
-					dragdropFiletoFolder(draggedNode1, targetNode, e);
+					dragdropFiletoFolder(draggedItem, targetNode, e);
 				}
 			}
 		}
@@ -670,11 +670,9 @@ namespace ArmorGuard.Forms.app
 
 			if (info.Item != null)
 			{
-				ListViewItem draggedNode;
+				ListViewItem draggedItem = ((ListViewItem[])e.Data.GetData(typeof(ListViewItem[])))[0];
 
-				draggedNode = ((ListViewItem[])e.Data.GetData(typeof(ListViewItem[])))[0];
-
-				TagFileFolder fileItem = (TagFileFolder)draggedNode.Tag;  //1 file and 0 for folder
+				TagFileFolder fileItem = (TagFileFolder)draggedItem.Tag;  //1 file and 0 for folder
 				TagFileFolder fileToMoveTo = (TagFileFolder)info.Item.Tag;
 				//File can only be moved inside the folder but not the other way around
 				if (!(fileItem.type == 1 && fileToMoveTo.type == 1))
