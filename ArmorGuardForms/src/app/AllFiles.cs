@@ -214,10 +214,7 @@ namespace ArmorGuard.Forms.app
 			// sets the tree's folder, and the list acts only on a selection, which sets its file.
 			if (fileDetails.type == 0)
 			{
-				DataTable dt_folders = new DataTable();
-				DataTable dtFiles = new DataTable();
-
-				dt_folders = db.GetAllSubFolders(fileDetails.Id);
+				DataTable dt_folders = db.GetAllSubFolders(fileDetails.Id);
 
 				// The query returns one row per folder of the subtree, joined here into the comma
 				// list that DeleteAllSubFilesnFolders takes.
@@ -237,8 +234,7 @@ namespace ArmorGuard.Forms.app
 				{
 					if (listitem.Tag != null)
 					{
-						TagFileFolder temptag = new TagFileFolder();
-						temptag = (TagFileFolder)listitem.Tag;
+						TagFileFolder temptag = (TagFileFolder)listitem.Tag;
 
 						file_list = new string[] { temptag.aRecord };
 						db.DeleteFile(temptag.Id);
@@ -262,7 +258,7 @@ namespace ArmorGuard.Forms.app
 		{
 			Console.WriteLine("LoaderLoadUploadFile Start: " +file_list[0]);
 
-			// calcuate block length
+			// calculate block length
 			byte block_length_count = 0;
 
 			if (Global.CurrentFolderBlockLength == "Manual") {
@@ -310,13 +306,13 @@ namespace ArmorGuard.Forms.app
 			lf.Close();
 		}
 
-		private void UploadProgess()
+		private void UploadProgress()
 		{
-			Console.WriteLine("UploadProgess: " + encoding_progress_out.ToString());
+			Console.WriteLine("UploadProgress: " + encoding_progress_out.ToString());
 			// Convert.ToInt32 on a double rounds half to even: 42.5 gives 42, 43.5 gives 44.
 			Global.FileProgress = Convert.ToInt32(encoding_progress_out);
-			Global.FileProgressTotalBlocks = Convert.ToInt32(total_blocks);
-			Global.FileProgressBlocksCompleted = Convert.ToInt32(blocks_completed);
+			Global.FileProgressTotalBlocks = total_blocks;
+			Global.FileProgressBlocksCompleted = blocks_completed;
 		}
 
 		private void populateTreeViewFolders()
@@ -846,11 +842,7 @@ namespace ArmorGuard.Forms.app
 		private void MenuFolderDownload_Click(object sender, EventArgs e)
 		{
 			Database db = new Database();
-			DataTable dtBlockSizes = new DataTable();
-			DataTable dtAllFolders = new DataTable();
-
-
-			dtAllFolders = db.GetAllUnderTreeFolders(fileDetails.Id);
+			DataTable dtAllFolders = db.GetAllUnderTreeFolders(fileDetails.Id);
 
 			string all_folders = dtAllFolders.Rows[0][0].ToString();
 
@@ -871,9 +863,8 @@ namespace ArmorGuard.Forms.app
 
 		private void listView1_KeyUp(object sender, KeyEventArgs e)
 		{
-			// This matches the key by name, the same as Keys.Delete. Only selected files are
-			// deleted from the list, never the folder selected in the tree.
-			if (e.KeyCode.ToString() == "Delete" && listView1.SelectedItems.Count > 0)
+			// Only selected files are deleted from the list, never the folder selected in the tree.
+			if (e.KeyCode == Keys.Delete && listView1.SelectedItems.Count > 0)
 			{
 				deleteFileFolder();
 			}
@@ -905,8 +896,7 @@ namespace ArmorGuard.Forms.app
 			{
 				if (listitem.Tag != null)
 				{
-					TagFileFolder fileDetails = new TagFileFolder();
-					fileDetails = (TagFileFolder)listitem.Tag;
+					TagFileFolder fileDetails = (TagFileFolder)listitem.Tag;
 
 					Models.FileQueue file = new Models.FileQueue(0, fileDetails.Id, Global.CurrentFolder, 1, 0, "", Global.getDownloadPath(), fileDetails.blockLength, fileDetails.blockLengthValue, fileDetails.encryptionType, "Pending", 0, "");
 					db.AddFileInQueue(file);
@@ -928,8 +918,7 @@ namespace ArmorGuard.Forms.app
 
 			Console.WriteLine("1");
 
-			// Count - 1 + 1 is just Count, so the array holds every selected item.
-			myItems = new ListViewItem[listView1.SelectedItems.Count - 1 + 1];
+			myItems = new ListViewItem[listView1.SelectedItems.Count];
 			int counter = 0;
 			foreach (ListViewItem item in listView1.SelectedItems)
 			{
@@ -949,7 +938,7 @@ namespace ArmorGuard.Forms.app
 
 			Database db = new Database();
 
-			DataTable dt = new DataTable();
+			DataTable dt;
 
 			// Any requestType other than "folder" lists files shared by that contact.
 			if (requestType == "folder")
@@ -1085,8 +1074,7 @@ namespace ArmorGuard.Forms.app
 			{
 				if (e.Node.Tag.ToString() == "ArmorGuard.TagFileFolder")
 				{
-					TagFileFolder fileDetails = new TagFileFolder();
-					fileDetails = (TagFileFolder)e.Node.Tag;
+					TagFileFolder fileDetails = (TagFileFolder)e.Node.Tag;
 
 					// Clearing first replaces the untagged placeholder children, and expanding
 					// twice does not duplicate them.
@@ -1238,8 +1226,7 @@ namespace ArmorGuard.Forms.app
 						{
 							string name = e.Label;
 							Database db = new Database();
-							TagFileFolder fileDetails = new TagFileFolder();
-							fileDetails = (TagFileFolder)e.Node.Tag;
+							TagFileFolder fileDetails = (TagFileFolder)e.Node.Tag;
 
 							// Level-1 folders sit under a root node that has no TagFileFolder, so
 							// their parent is 0. Deeper folders take their parent's Id, so the
@@ -1247,9 +1234,7 @@ namespace ArmorGuard.Forms.app
 							int parent = 0;
 							if (e.Node.Level > 0 && e.Node.Level != 1)
 							{
-								TagFileFolder fileDetails2 = new TagFileFolder();
-								fileDetails2 = (TagFileFolder)e.Node.Parent.Tag;
-								parent = fileDetails2.Id;
+								parent = ((TagFileFolder)e.Node.Parent.Tag).Id;
 							}
 
 							DataTable datatable = db.ValidateFolderName(parent, name);
