@@ -413,18 +413,18 @@ namespace Melverix
 
         private static void progressTracker(int filequeue_id, FileStream streamToTrack, ref bool keepTracking)
         {
-            int percenatageOld = -1;
+            int percentageOld = -1;
 
             while (keepTracking)
             {
-                int percentage = (int)Math.Round((double)(100 * ((double)streamToTrack.Position / (double)streamToTrack.Length)));
-                if(percentage != percenatageOld)
+                int percentage = (int)Math.Round(100 * ((double)streamToTrack.Position / streamToTrack.Length));
+                if(percentage != percentageOld)
                 {
                     Console.WriteLine(percentage.ToString() + "%");
                     db.UpdateFileInQueue(filequeue_id, "Uploading", percentage);
                 }
 
-                percenatageOld = percentage;
+                percentageOld = percentage;
                 System.Threading.Thread.Sleep(100);
             }
 
@@ -471,10 +471,9 @@ namespace Melverix
         {
             Console.WriteLine("block_size: " + block_size);
             Console.WriteLine("block_name: " + subblock_name);
-            string subBlockName = subblock_name;
-            string url_file = baseEndPointPrimaryServer + "downloadSubBlock?a_record=" + a_record + "&block_size=" + block_size + "&subblock_name=" + subBlockName;
+            string url_file = baseEndPointPrimaryServer + "downloadSubBlock?a_record=" + a_record + "&block_size=" + block_size + "&subblock_name=" + subblock_name;
 
-            string savePath = Path.GetTempPath() + subBlockName;
+            string savePath = Path.GetTempPath() + subblock_name;
 
             using (var httpClient = new HttpClient())
             {
@@ -482,7 +481,7 @@ namespace Melverix
                 {
                     httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", sessionToken);
 
-                    savePath = ResolveTempFilePath(subBlockName);
+                    savePath = ResolveTempFilePath(subblock_name);
 
                     // Send a GET request to the specified URL
                     using (HttpResponseMessage response = await httpClient.GetAsync(url_file, HttpCompletionOption.ResponseHeadersRead))

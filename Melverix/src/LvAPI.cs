@@ -107,7 +107,7 @@ namespace Melverix
                 string[] B2ZRecords;
                 Int32 BlockSize;
                 string reportUrl;
-                LabVIEWExports.dotnet_Input_stop(07, file_List, 0, 0, out status, out aRecord, out B2ZRecords, out BlockSize, out reportUrl);
+                LabVIEWExports.dotnet_Input_stop(7, file_List, 0, 0, out status, out aRecord, out B2ZRecords, out BlockSize, out reportUrl);
             }
             catch (Exception ex)
             {
@@ -265,7 +265,7 @@ namespace Melverix
                             // share_id is a comma-separated list of contact ids. An empty value
                             // gives one empty entry, and Convert.ToInt32 on that entry in the loop
                             // below would throw.
-                            customerSharedNewlyAddedList = dt.Rows[0]["share_id"].ToString().Split(',').ToList<string>();
+                            customerSharedNewlyAddedList = dt.Rows[0]["share_id"].ToString().Split(',').ToList();
                             await db.UpdateFileInQueue(FileQueue_Id, "Downloading", 0);
                             if (fileDT.Rows.Count > 0)
                             {
@@ -274,7 +274,7 @@ namespace Melverix
                                 string block_size = fileDT.Rows[0]["block_size"].ToString();
                                 var api_response = await Api.decodeFile(_aRecord, block_size, FileQueue_Id, GlobalCustomerSessionToken);
 
-                                dynamic json = JsonConvert.DeserializeObject(api_response.ToString());
+                                dynamic json = JsonConvert.DeserializeObject(api_response);
                                 await Task.Delay(1500);
 
                                 //Create a directory if non exist
@@ -286,7 +286,7 @@ namespace Melverix
                                 }
                                 // Union removes duplicates, so a contact that is already shared
                                 // and also listed again is sent to the engine once.
-                                List<string> AllSharedContactsList = customerSharedAlreadyList.Union(customerSharedNewlyAddedList).ToList(); ;
+                                List<string> AllSharedContactsList = customerSharedAlreadyList.Union(customerSharedNewlyAddedList).ToList();
                                 // The engine reads this array by position: a_record, the working
                                 // folder, b_z_records, key_A, the zip path, the filename, then the
                                 // contact list. Changing the order changes what the engine
@@ -318,7 +318,7 @@ namespace Melverix
                                 String[] index10 = this.B2ZRecords[10].Split(',');
                                 // Only the first part of field 10 is sent here, with "1" in the
                                 // next slot, where encode and copy send the second part.
-                                psFile fileData = new psFile("", this.B2ZRecords[3], (this.B2ZRecords[4]), this.B2ZRecords[6], this.B2ZRecords[5], DateTime.Now.ToString("HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd"), index10[0], "1", _aRecord, "", this.B2ZRecords[11], this.reportUrl, this.B2ZRecords[0], FileQueue_Id, this.B2ZRecords[7], string.Join(",", customerSharedNewlyAddedList));
+                                psFile fileData = new psFile("", this.B2ZRecords[3], this.B2ZRecords[4], this.B2ZRecords[6], this.B2ZRecords[5], DateTime.Now.ToString("HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd"), index10[0], "1", _aRecord, "", this.B2ZRecords[11], this.reportUrl, this.B2ZRecords[0], FileQueue_Id, this.B2ZRecords[7], string.Join(",", customerSharedNewlyAddedList));
                                 
                             await db.UpdateFileInQueue(this.FileQueue_Id, "Uploading", 1);
                             string result = await Api.encodeFile(fileData, GlobalCustomerSessionToken);
@@ -365,11 +365,11 @@ namespace Melverix
                     string block_size = fileDT.Rows[0]["block_size"].ToString();
                     var api_response = await Api.decodeFile(_aRecord, block_size, FileQueue_Id, GlobalCustomerSessionToken);
 
-                    dynamic json = JsonConvert.DeserializeObject(api_response.ToString());
+                    dynamic json = JsonConvert.DeserializeObject(api_response);
                     await Task.Delay(2000);
                     // This uses the same positional layout as share, with the temp folder as the
                     // output and an empty contact list.
-                    file_list = new string[] { _aRecord, Path.GetTempPath().ToString(), json.data.b_z_records, json.data.key_A, Path.GetTempPath() + _aRecord + ".zip", json.data.filename, "" };
+                    file_list = new string[] { _aRecord, Path.GetTempPath(), json.data.b_z_records, json.data.key_A, Path.GetTempPath() + _aRecord + ".zip", json.data.filename, "" };
 
                     _fileProcessing = true;
                     Task.Run(async () =>
@@ -383,10 +383,9 @@ namespace Melverix
                     await Task.Delay(2000);
                     // This is a plain string join, which relies on GetTempPath ending in a
                     // separator.
-                    string FilePath = Path.GetTempPath() + dt.Rows[0]["source_file"].ToString();
+                    string ParamPath = Path.GetTempPath() + dt.Rows[0]["source_file"].ToString();
                     await db.UpdateFileInQueue(FileQueue_Id, "Encoding", 0);
                     //Encode Function
-                    string ParamPath = FilePath;
                     string ParamBlockLength = dt.Rows[0]["block_length"].ToString();
                     int FolderId = Convert.ToInt32(dt.Rows[0]["folder_id"]);
 
@@ -408,7 +407,7 @@ namespace Melverix
 
                     foreach (string i in B2ZRecords)
                     {
-                        Console.WriteLine(i.ToString());
+                        Console.WriteLine(i);
                     }
                     // Field 4 is the sub-block count. Convert.ToInt32 throws if it is not numeric,
                     // and this happens after the server upload, so the file row is then never
@@ -416,7 +415,7 @@ namespace Melverix
                     int no_of_subBlocks = Convert.ToInt32(this.B2ZRecords[4]);
                     String[] index10 = this.B2ZRecords[10].Split(',');
                     await db.UpdateFileInQueue(FileQueue_Id, "Uploading", 0);
-                    psFile fileData = new psFile("", this.B2ZRecords[3], (this.B2ZRecords[4]), this.B2ZRecords[6], this.B2ZRecords[5], DateTime.Now.ToString("HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd"), index10[0], index10[1], "", "", this.B2ZRecords[11], this.reportUrl, this.B2ZRecords[0], FileQueue_Id, this.B2ZRecords[7], "");
+                    psFile fileData = new psFile("", this.B2ZRecords[3], this.B2ZRecords[4], this.B2ZRecords[6], this.B2ZRecords[5], DateTime.Now.ToString("HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd"), index10[0], index10[1], "", "", this.B2ZRecords[11], this.reportUrl, this.B2ZRecords[0], FileQueue_Id, this.B2ZRecords[7], "");
                     string result = await Api.encodeFile(fileData, GlobalCustomerSessionToken);
 
                     CybeRo.Models.File file = new CybeRo.Models.File(filenameNoEx, fileExt, fileLen, ParamBlockLength, CurrentFolderBlockLengthValue, CurrentFolderEncryptionType, "256", no_of_subBlocks, blockSize, FolderId, Convert.ToInt32(GlobalCustomerID), this.aRecord, 0, 0, this.reportUrl, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "");
@@ -500,7 +499,7 @@ namespace Melverix
 
                     foreach (string i in B2ZRecords)
                     {
-                        Console.WriteLine(i.ToString());
+                        Console.WriteLine(i);
                     }
                     int no_of_subBlocks = Convert.ToInt32(this.B2ZRecords[4]);
                     String[] index10 = this.B2ZRecords[10].Split(',');
@@ -555,7 +554,7 @@ namespace Melverix
                     logger.WriteLog("Decode Function Before Download File: " + DateTime.Now.ToString());
                     var api_response = await Api.decodeFile(_aRecord, block_size, FileQueue_Id, GlobalCustomerSessionToken);
                     logger.WriteLog("Decode Function After Download File Before JsonDeserializeObject: " + DateTime.Now.ToString());
-                    dynamic json = JsonConvert.DeserializeObject(api_response.ToString());
+                    dynamic json = JsonConvert.DeserializeObject(api_response);
                     logger.WriteLog("Decode Function After Download File: " + DateTime.Now.ToString());
                     await Task.Delay(1500);
 
@@ -593,8 +592,8 @@ namespace Melverix
         // The position in this array is the index passed to the engine, 0 through 10.
         // GetBlockLength uses 11 and 12 for the automatic and random modes, which are the two
         // positions just past the end of this table.
-        int[] Arr = { 1024, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 524288, 1048576 };
-        int index = Arr.findIndex(CurrentBlockLengthValue);
+        int[] blockLengths = { 1024, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 524288, 1048576 };
+        int index = blockLengths.findIndex(CurrentBlockLengthValue);
         // Convert.ToByte throws OverflowException for an index outside 0 to 255.
         return Convert.ToByte(index);
     }
