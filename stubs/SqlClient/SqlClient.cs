@@ -224,13 +224,6 @@ namespace System.Data.SqlClient
         }
     }
 
-    internal class SqlDataAdapter
-    {
-        public SqlDataAdapter(SqlCommand selectCommand)
-        {
-        }
-    }
-
     /// <summary>
     /// Reads SQLite's rows as they come; DataTable.Load takes it as any data reader.
     /// </summary>

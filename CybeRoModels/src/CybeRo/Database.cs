@@ -85,7 +85,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(getQueryString, sqlConnection);
                     cmd.Parameters.AddWithValue("@folder_id", CurrentFolder);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -134,7 +133,6 @@ namespace CybeRo
                         cmd.Parameters.AddWithValue("@parent_id", CurrentFolder);
                     }
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -172,7 +170,6 @@ namespace CybeRo
                     cmd.Parameters.AddWithValue("@parent_id", CurrentFolder);
                     cmd.Parameters.AddWithValue("@folder_name", folderName);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -210,7 +207,6 @@ namespace CybeRo
                     cmd.Parameters.AddWithValue("@folder_id", CurrentFolderId);
                     cmd.Parameters.AddWithValue("@folder_name", folderName);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -248,7 +244,6 @@ namespace CybeRo
                     cmd.Parameters.AddWithValue("@folder_id", CurrentFolder);
                     cmd.Parameters.AddWithValue("@file_name", fileName);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -278,7 +273,6 @@ namespace CybeRo
                     string getQueryString = "SELECT DISTINCT block_size FROM dbo.[file] WHERE is_deleted=0 ORDER BY block_size";
 
                     SqlCommand cmd = new SqlCommand(getQueryString, sqlConnection);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -311,7 +305,6 @@ namespace CybeRo
                     string getQueryString = "SELECT b2z.btoz_id, b2z.file_id, b2z.record_name, b2z.block_size, f.a_record,f.block_length, f.block_length_value, f.encryption_type FROM [file] f INNER JOIN btoz_record b2z ON (f.file_id=b2z.file_id) WHERE f.block_size = " + fileBits.ToString() + " AND f.is_deleted=0 ORDER BY b2z.record_name ASC";
 
                     SqlCommand cmd = new SqlCommand(getQueryString, sqlConnection);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -349,7 +342,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(getQueryString, sqlConnection);
                     cmd.Parameters.AddWithValue("@folder_id", folder_id);                 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -380,7 +372,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(getQueryString, sqlConnection);
                     cmd.Parameters.AddWithValue("@folder_id", folder_id);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -443,7 +434,6 @@ namespace CybeRo
                         "FORMAT(created_on,'MM-dd-yyyy hh:mm tt') as created_on FROM [folder] WHERE folder_id=@folder_id AND is_deleted=0", sqlConnection);
 
                     cmd.Parameters.AddWithValue("@folder_id", folder_id);                 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -482,7 +472,6 @@ namespace CybeRo
 
                     Console.WriteLine(cmd.CommandText.ToString());
                    
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -516,7 +505,6 @@ namespace CybeRo
                     // each id is bound once.
                     cmd.CommandText = "UPDATE [file] SET is_deleted=1 WHERE folder_id IN (" + idList + "); UPDATE [folder] SET is_deleted=1 WHERE folder_id IN (" + idList + ")";
                     
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();                   
 
                     SqlRead.Close();
@@ -549,7 +537,6 @@ namespace CybeRo
                     // A null path is stored as SQL NULL. Passing a bare null to AddWithValue would
                     // make the command fail when it runs.
                     cmd.Parameters.AddWithValue("@source_file", (object)filePath ?? DBNull.Value);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     SqlRead.Close();
@@ -577,7 +564,6 @@ namespace CybeRo
                         + " WHERE file_id=@file_id AND is_deleted=0", sqlConnection);
 
                     cmd.Parameters.AddWithValue("@file_id", file_id);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -609,7 +595,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand("SELECT TOP (1) fq.*,f.customer_id, f.file_name, f.file_type from [file_queue] fq LEFT OUTER JOIN [file] f  ON (fq.file_id=f.file_id) WHERE fq.status IN ('In Progress', 'Encoding', 'Decoding', 'Uploading', 'Downloading') ORDER BY fq.filequeue_id", sqlConnection);             
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
 
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
@@ -642,7 +627,6 @@ namespace CybeRo
                        + " WHERE file_id=@file_id", sqlConnection);
 
                     cmd.Parameters.AddWithValue("@file_id", file_id);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     SqlRead.Close();
@@ -693,7 +677,6 @@ namespace CybeRo
 
 
                     cmd.CommandText = getQueryString;
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -746,7 +729,6 @@ namespace CybeRo
                         cmd.Parameters.AddWithValue("@folder_id", folder_id);
                     }
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -778,7 +760,6 @@ namespace CybeRo
                         "CONCAT(encryption_bits,' kb') as encryption_bits, no_of_blocks, CONCAT(block_size,' bits') as block_size, folder_id, customer_id, " +
                         "uploaded_on, accessed_on from [file] WHERE is_deleted=0", sqlConnection);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -811,7 +792,6 @@ namespace CybeRo
                         "uploaded_on, accessed_on from [file] WHERE starred=@starred AND is_deleted=0", sqlConnection);
 
                     cmd.Parameters.AddWithValue("@starred", 1);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -840,7 +820,6 @@ namespace CybeRo
                         + " WHERE file_id=@file_id", sqlConnection);
 
                     cmd.Parameters.AddWithValue("@file_id", file_id);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -872,7 +851,6 @@ namespace CybeRo
                         + " WHERE status=@status", sqlConnection);
 
                     cmd.Parameters.AddWithValue("@status", 0);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1147,7 +1125,6 @@ namespace CybeRo
                     SqlCommand cmd = new SqlCommand("With cte (folder_id, folder_name, parent_id) as (SELECT folder_id, folder_name, parent_id from [folder] where folder_id = @folder_id union all SELECT p.folder_id, p.folder_name, p.parent_id from [folder] p INNER JOIN cte on p.folder_id = cte.parent_id) SELECT STRING_AGG(folder_name, ' > ') WITHIN GROUP (ORDER BY folder_id) as target_path from cte", sqlConnection);
                     cmd.Parameters.AddWithValue("@folder_id", CurrentFolder);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1202,7 +1179,6 @@ namespace CybeRo
 
                     cmd.CommandText = qry;
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1233,7 +1209,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(qry, sqlConnection);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1266,7 +1241,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(qry, sqlConnection);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1301,7 +1275,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(qry, sqlConnection);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1337,7 +1310,6 @@ namespace CybeRo
                     cmd.CommandText = getQueryString;                    
                     cmd.Parameters.AddWithValue("@contact_group_name", contactgroupName);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1427,7 +1399,6 @@ namespace CybeRo
                     cmd.CommandText = getQueryString;
                     cmd.Parameters.AddWithValue("@email", email);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1507,7 +1478,6 @@ namespace CybeRo
                         " WHERE contact_id=@contact_id", "false"), sqlConnection);
 
                     cmd.Parameters.AddWithValue("@contact_id", contact_id);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     SqlRead.Close();
@@ -1546,7 +1516,6 @@ namespace CybeRo
                     SqlCommand cmd = new SqlCommand(sql, sqlConnection);
                     cmd.Parameters.AddWithValue("@status", status ?? "");
                     
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1581,7 +1550,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand(sql, sqlConnection);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     DataTable dt = new DataTable();
@@ -1645,7 +1613,6 @@ namespace CybeRo
                     cmd.Parameters.AddWithValue("@file_id", (object)file_id ?? DBNull.Value);
 
                    
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     SqlRead.Close();
@@ -1674,7 +1641,6 @@ namespace CybeRo
 
                     SqlCommand cmd = new SqlCommand("UPDATE [file] set is_deleted=0 WHERE file_id = @file_id", sqlConnection);
                     cmd.Parameters.AddWithValue("@file_id", (object)file_id ?? DBNull.Value);
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
                     SqlRead.Close();
 
@@ -1712,7 +1678,6 @@ namespace CybeRo
                     SqlCommand cmd = new SqlCommand("DELETE FROM [file] WHERE file_id=@file_id", sqlConnection);
                     cmd.Parameters.AddWithValue("@file_id", file_id);
 
-                    SqlDataAdapter sda = new SqlDataAdapter(cmd);
                     SqlDataReader SqlRead = cmd.ExecuteReader();
 
                     SqlRead.Close();
