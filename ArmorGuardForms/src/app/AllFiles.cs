@@ -2,7 +2,6 @@ using Melverix;
 using CybeRo;
 using System;
 using System.Collections.Generic;
-using System.Text.Json;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
