@@ -95,14 +95,14 @@ namespace ArmorGuard.Forms.dialog
             {
                 var row = db.GetFile(Global.FileSelected);
                 var fq = new FileQueue(0, Convert.ToInt32(row.Rows[0]["file_id"]), 0, 3, 0,
-                                   string.Join(",", ListSelect.ToArray()), row.Rows[0]["file_name"].ToString(),row.Rows[0]["block_length"].ToString(),
+                                   string.Join(",", ListSelect), row.Rows[0]["file_name"].ToString(),row.Rows[0]["block_length"].ToString(),
                                    Convert.ToInt32(row.Rows[0]["block_length_value"]),Convert.ToInt32(row.Rows[0]["encryption_type"]), "Pending",0, "");
                 db.AddFileInQueue(fq);
 
                 MessageBox.Show("File shared successfully added to the queue.", "Notification", MessageBoxButtons.OK,
                     MessageBoxIcon.Asterisk);
                 this.Close();
-            };
+            }
         }
 
         /// <summary>
