@@ -212,6 +212,17 @@ namespace Tests
             }
             Assert.Equal(new[] { a, a, 0 }, new[] { Convert.ToInt32(db.GetFile(file).Rows[0]["folder_id"]), Convert.ToInt32(db.GetFile(second).Rows[0]["folder_id"]), Convert.ToInt32(db.GetFolder(a).Rows[0]["parent_id"]) });
 
+            // A drag that began on a tree node and passes over empty tree space keeps the window.
+            Ui.Run(() =>
+            {
+                var node = Tree.Nodes[0].Nodes[1].Bounds;
+                var empty = new System.Drawing.Point(node.X, Tree.ClientSize.Height - 2);
+                var screen = Tree.PointToScreen(empty);
+                Ui.Call(Tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, node.X + 2, node.Y + 2, 0));
+                Ui.Call(form, "treeView1_DragOver", Tree, new DragEventArgs(null, 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move));
+                Ui.Call(Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, empty.X, empty.Y, 0));
+            });
+
             Ui.Run(() =>
             {
                 var point = Tree.PointToScreen(Tree.Nodes[0].Nodes[1].Bounds.Location);

@@ -531,8 +531,12 @@ namespace ArmorGuard.Forms.app
 			// The code only allows drops over the TreeView itself, 
 			// So the drag coordinates have to be converted to relative client coordinates.
 			Point targetPoint = treeView1.PointToClient(new Point(e.X, e.Y));
-			// Select the node at the current location
-			treeView1.SelectedNode = treeView1.GetNodeAt(targetPoint);
+			// Select the node at the current location, if there is one
+			TreeNode targetNode = treeView1.GetNodeAt(targetPoint);
+			if (targetNode != null)
+			{
+				treeView1.SelectedNode = targetNode;
+			}
 		}
 
 
